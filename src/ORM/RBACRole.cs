@@ -1,0 +1,9 @@
+namespace elriTro.ORM
+{
+    public class RBACRole
+    {
+        public int id { get; set; }
+
+        public string rolename { get; set; }
+    }
+}

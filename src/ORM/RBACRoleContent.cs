@@ -1,0 +1,13 @@
+namespace elriTro.ORM
+{
+    public class RBACRoleContent
+    {
+        public int id { get; set; }
+
+        public int roleid { get; set; }
+
+        public int contentid { get; set; }
+
+        public int value { get; set; }
+    }
+}
