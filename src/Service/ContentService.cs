@@ -57,26 +57,24 @@ namespace elriTro.RBAC.Service
                     // Only the user's first role is used. A user with no roles fails here and ends
                     // in the catch block, so the caller gets null and the exception message.
                     var userRoleId = user.Roles.FirstOrDefault().Id;
-                    // Top-level menus have parentid -1. The match is made against the first role
-                    // link of each menu only.
+                    // Top-level menus have parentid -1 and are matched by any of their role links.
                     var contents =
                         dbModelRbacWms.RBACContents.Where(
-                            x => x.RBACRoleContents.FirstOrDefault().roleid == userRoleId && x.parentid == -1).ToList();
+                            x => x.RBACRoleContents.Any(r => r.roleid == userRoleId) && x.parentid == -1).ToList();
                     var contentValueEntities=new List<ContentValueEntity>();
                     if (contents.Count > 0)
                     {
                         foreach (var content in contents)
                         {
-                            // Each menu carries the value of its first role link, which is why a
-                            // menu needs at least one link to be built.
-                            var t = new ContentValueEntity(content,content.RBACRoleContents.First().value);
-                            // Only one level below each top-level menu is loaded. Deeper sub-menus
-                            // are not part of the result.
+                            // Each menu carries the value that the user's role grants it.
+                            var t = new ContentValueEntity(content,content.RBACRoleContents.First(r => r.roleid == userRoleId).value);
+                            // Only one level below each top-level menu is loaded, and only the
+                            // sub-menus the role is granted. Deeper sub-menus are not part of the result.
                             var childs =
-                                dbModelRbacWms.RBACContents.Where(c => c.parentid == content.id).ToList();
+                                dbModelRbacWms.RBACContents.Where(c => c.parentid == content.id && c.RBACRoleContents.Any(r => r.roleid == userRoleId)).ToList();
                             var children = new List<ContentValueEntity>();
                             if(childs.Count>0)
-                                childs.ForEach(d=>children.Add(new ContentValueEntity(d,d.RBACRoleContents.First().value)));
+                                childs.ForEach(d=>children.Add(new ContentValueEntity(d,d.RBACRoleContents.First(r => r.roleid == userRoleId).value)));
                             t.Children = children;
                             contentValueEntities.Add(t);
                         }

@@ -64,9 +64,10 @@ namespace elriTro.RBAC.Service
                     var newContents=new List<RBACRoleContent>();
                     foreach (var rc in roleContents)
                     {
-                        // The roleid inside each entry is not checked against roleId, so callers
-                        // must fill it in to match.
-                        newContents.Add(rc.ToOrm());
+                        // Every grant is saved under roleId, whatever RoleId the entry carries.
+                        var row = rc.ToOrm();
+                        row.roleid = roleId;
+                        newContents.Add(row);
                     }
                     foreach (var newContent in newContents)
                     {

@@ -82,9 +82,8 @@ namespace elriTro.RBAC.Service
                     dbModel.RBACRoles.Remove(role);
                 }
                 dbModel.SaveChanges();
-                // Returns the number of ids requested, not the number of rows found. An id with no
-                // matching role still counts.
-                return ids.Count;
+                // Returns the number of roles found and deleted.
+                return roleList.Count;
 
             }
             catch (DbEntityValidationException ex)
