@@ -2,6 +2,9 @@ using System.Collections.Generic;
 
 namespace elriTro.ORM
 {
+    /// <summary>
+    /// 菜单表，顶级菜单的parentid为-1
+    /// </summary>
     public class RBACContent
     {
         public int id { get; set; }

@@ -1,5 +1,8 @@
 namespace elriTro.ORM
 {
+    /// <summary>
+    /// 角色表
+    /// </summary>
     public class RBACRole
     {
         public int id { get; set; }

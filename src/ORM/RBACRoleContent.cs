@@ -1,5 +1,8 @@
 namespace elriTro.ORM
 {
+    /// <summary>
+    /// 角色-菜单权值表
+    /// </summary>
     public class RBACRoleContent
     {
         public int id { get; set; }

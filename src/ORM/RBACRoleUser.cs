@@ -1,5 +1,8 @@
 namespace elriTro.ORM
 {
+    /// <summary>
+    /// 用户-角色表
+    /// </summary>
     public class RBACRoleUser
     {
         public int id { get; set; }

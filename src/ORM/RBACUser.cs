@@ -2,6 +2,9 @@ using System.Collections.Generic;
 
 namespace elriTro.ORM
 {
+    /// <summary>
+    /// 用户表
+    /// </summary>
     public class RBACUser
     {
         public int id { get; set; }
