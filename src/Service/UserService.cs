@@ -155,8 +155,8 @@ namespace elriTro.RBAC.Service
         /// <returns>影响行数</returns>
         public override int Delete(int id, out string msg)
         {
-            Delete(new List<int>() {id}, out msg);
-            return String.IsNullOrEmpty(msg) ? id : -1;
+            int count = Delete(new List<int>() {id}, out msg);
+            return count > 0 ? id : -1;
         }
 
         /// <summary>
