@@ -1,6 +1,7 @@
 using System.Data.Entity.Validation;
 using System.Linq;
 using tallaViaCommon.Common.Entity;
+using tallaViaCommon.Common.EnumType;
 using tallaViaCommon.Common.Service;
 using tallaViaCommon.Utils;
 using elriTro.ORM;
@@ -237,7 +238,7 @@ namespace elriTro.RBAC.Service
                 {
                     // This one HResult is reported as the record already existing. Every other
                     // error passes its own message through.
-                    msg = e.HResult==-2146233087?"此纪录已存在":e.Message;
+                    msg = e.HResult==(int)EDbError.重复主键?"此纪录已存在":e.Message;
                    
                     LogTextHelper.WriteLog(Resources.LogDir, ToString(), "Update", msg);
                     return -1;

@@ -87,7 +87,7 @@ namespace elriTro.RBAC.Service
                 {
                     // On failure an empty list is returned, the same as a successful save of an
                     // empty set, so callers must check msg to tell the two apart.
-                    msg = e.HResult==-2146233087?EDbError.UniqueConstraintViolation.ToString():e.Message;
+                    msg = e.HResult==(int)EDbError.重复主键?EDbError.UniqueConstraintViolation.ToString():e.Message;
                     LogTextHelper.WriteLog(Resources.LogDir, ToString(), "Save", msg);
                     return new List<RoleContentEntity>();
                 }
