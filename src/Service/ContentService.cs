@@ -123,10 +123,10 @@ namespace elriTro.RBAC.Service
                 // First throws when the id does not exist, so a missing menu ends in the catch
                 // block and returns -1.
                 var model = dbModel.RBACContents.First(x => x.id == id);
-                var ineis = dbModel.RBACContents.Where(x => x.parentid == id).ToList().Count;
+                var childCount = dbModel.RBACContents.Where(x => x.parentid == id).ToList().Count;
                 // A menu with sub-menus is refused rather than deleted along with them, so no
                 // record is left pointing at a missing parent.
-                if (ineis > 0)
+                if (childCount > 0)
                 {
                     msg = "该菜单有子菜单，请先删除子菜单！";
                     return -1;

@@ -66,8 +66,8 @@ namespace elriTro.RBAC.Service
             {
                 // User and menu links are removed along with the roles and saved in the same call,
                 // so no link is left pointing at a deleted role.
-                var userRoleLis = dbModel.RBACRoleUsers.Where(x => ids.Contains(x.roleid)).ToList();
-                foreach (var ur in userRoleLis)
+                var userRoleList = dbModel.RBACRoleUsers.Where(x => ids.Contains(x.roleid)).ToList();
+                foreach (var ur in userRoleList)
                 {
                     dbModel.RBACRoleUsers.Remove(ur);
                 }
